@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.Analytics;
+using UnityEngine.SceneManagement;
+
+/// <summary>
+/// Has no behaviour.
+/// </summary>
+public class RestartLevel : MonoBehaviour
+{
+}
