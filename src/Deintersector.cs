@@ -1,5 +1,4 @@
 using System.Linq;
-using ApplicationSettings;
 using Raytrace.GameInput;
 using UnityEngine;
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using ApplicationSettings;
 using UnityEngine;
 using UnityEngine.Events;
 

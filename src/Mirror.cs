@@ -1,4 +1,3 @@
-using ApplicationSettings;
 using Raytrace.GameInput;
 using UnityEngine;
 using UnityEngine.EventSystems;

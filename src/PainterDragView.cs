@@ -1,4 +1,3 @@
-using ApplicationSettings;
 using UnityEngine;
 using UnityEngine.EventSystems;
 

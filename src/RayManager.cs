@@ -4,7 +4,7 @@ using System.Linq;
 using JetBrains.Annotations;
 using RayTrace.GUI;
 using UnityEngine;
-using GameCore;
+using static GameCore;
 using Random = UnityEngine.Random;
 
 public class RayManager : IDisposable

@@ -1,5 +1,4 @@
 using System.Linq;
-using ApplicationSettings;
 using UnityEngine;
 
 public class RayStarter : MonoBehaviour
@@ -7,6 +6,11 @@ public class RayStarter : MonoBehaviour
     public RayColor Color;
     public RaySegment Ray;
     bool _on;
+
+    protected void Start()
+    {
+        On = true;
+    }
 
     protected void OnDisable()
     {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using ApplicationSettings;
 using UnityEngine;
 using UnityEngine.Events;
 

@@ -2,8 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using GameCore;
-using LevelStorage;
+using static GameCore;
 using UnityEngine;
 using UnityEngine.Analytics;
 using UnityEngine.Serialization;
@@ -73,9 +72,9 @@ namespace RayTrace.GUI
                 }
             });
 
-            // When the next level sits in a locked pack, the player stays on the current level
-            // instead.
-            PlayerPrefsHelper.LastLevelId = !data.NextLevelIsFromBoxThatIsLocked ? data.NextLevel.PathId : data.Cur.PathId;
+            // When the next level sits in a locked pack, or there is none, the player stays on the
+            // current level instead.
+            PlayerPrefsHelper.LastLevelId = data.NextLevel != null && !data.NextLevelIsFromBoxThatIsLocked ? data.NextLevel.PathId : data.Cur.PathId;
 
             var boxNumber = data.BoxNumber(data.NextBox);
             // Index 0 is the first pack, which is unlocked from the start, so it never shows the

@@ -2,11 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using GameCore;
-using GameCore.Storage;
-using LevelStorage;
-using RayTrace.GUI.LevelNamesSource;
-using RayTrace.GUI.Wallet;
+using static GameCore;
 using UnityEngine;
 
 namespace RayTrace.GUI
@@ -169,9 +165,8 @@ namespace RayTrace.GUI
                     if (lastInCurBox != Cur)
                         return false;
 
-                    // Throws if NextLevel is null, which happens when Cur is the last level of
-                    // all.
-                    if (!NextLevel.PathId.Contains(NextBox.FolderNameId))
+                    // Cur is the last level of all when NextLevel is null.
+                    if (NextLevel == null || !NextLevel.PathId.Contains(NextBox.FolderNameId))
                         return false;
 
                     var nextIsLocked = !BoxesUnlocked.Contains(NextBox.FolderNameId);
