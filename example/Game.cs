@@ -74,7 +74,9 @@ namespace RayTrace.Example
 
         static float F(string s) => float.Parse(s, CultureInfo.InvariantCulture);
 
-        static GameInput Input => Level.Instance.GameInput;
+        static Level CurrentLevel => Level.Instance ? Level.Instance : throw new InvalidOperationException("no level is loaded");
+
+        static GameInput Input => CurrentLevel.GameInput;
 
         /// <summary>
         /// What the camera's raycast gives: the top of the floor cube under the pointer, or nothing
@@ -82,7 +84,7 @@ namespace RayTrace.Example
         /// </summary>
         static PointerEventData Pointer(float x, float z)
         {
-            var onFloor = Level.Instance.Grid.Tiles.TryGetValue(new Vector3(x, 0, z), out var tile) && tile.FloorSlot;
+            var onFloor = CurrentLevel.Grid.Tiles.TryGetValue(new Vector3(x, 0, z), out var tile) && tile.FloorSlot;
             var hit = onFloor ? new Vector3(x, 0.5f, z) : Vector3.zero;
             return new PointerEventData(EventSystem.current) { pointerCurrentRaycast = new RaycastResult { worldPosition = hit } };
         }

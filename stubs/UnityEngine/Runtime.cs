@@ -180,7 +180,7 @@ namespace UnityEngine
             for (var t = type; t != null && t != stop && t != typeof(object); t = t.BaseType)
             foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             {
-                if (!f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField)))) yield return f;
+                if (!f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute)) && (f.IsPublic || f.IsDefined(typeof(SerializeField)))) yield return f;
             }
         }
 
@@ -190,7 +190,7 @@ namespace UnityEngine
             if (t.IsPrimitive || t.IsEnum || t == typeof(string)) return true;
             if (t.IsArray) return IsData(t.GetElementType());
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return IsData(t.GetGenericArguments()[0]);
-            return t.IsSerializable && !typeof(Object).IsAssignableFrom(t) && !typeof(Events.UnityEventBase).IsAssignableFrom(t) && !t.IsGenericType;
+            return t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Object).IsAssignableFrom(t) && !typeof(Events.UnityEventBase).IsAssignableFrom(t) && !t.IsGenericType;
         }
 
         /// <summary>Copies serialized fields for Instantiate; references inside the copied hierarchy point at the copies.</summary>
@@ -236,7 +236,7 @@ namespace UnityEngine
                 copy = list;
                 return true;
             }
-            if (!type.IsSerializable || type.IsGenericType) return false;
+            if (!type.IsDefined(typeof(SerializableAttribute), false) || type.IsGenericType) return false;
             copy = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
                 ? Activator.CreateInstance(type, true)
                 : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
