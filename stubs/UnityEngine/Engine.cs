@@ -247,7 +247,7 @@ namespace UnityEngine
         public Quaternion localRotation { get; set; } = Quaternion.identity;
         public Vector3 localScale { get; set; } = Vector3.one;
 
-        public Transform parent { get { return _parent; } set { SetParent(value); } }
+        public Transform parent => _parent;
 
         public void SetParent(Transform p, bool worldPositionStays = true)
         {
