@@ -557,10 +557,16 @@ namespace UnityEngine
             if (c.Wait is WaitForSeconds w) c.At = Time._time + w.Seconds;
         }
 
-        private static IEnumerable<MonoBehaviour> ActiveBehaviours() =>
-            Objects.ToArray().Where(g => g.activeInHierarchy)
-                .SelectMany(g => g._components.OfType<MonoBehaviour>().ToArray())
-                .Where(b => b.enabled && b._started && !b._destroyed);
+        /// <summary>Sends a message to every started, enabled behaviour that is still active when its turn comes.</summary>
+        private static void Broadcast(string message)
+        {
+            var behaviours = Objects.ToArray().Where(g => g.activeInHierarchy)
+                .SelectMany(g => g._components.OfType<MonoBehaviour>()).Where(b => b._started).ToArray();
+            foreach (var b in behaviours)
+            {
+                if (b.enabled && !b._destroyed && b.gameObject.activeInHierarchy) Send(b, message);
+            }
+        }
 
         internal static void Frame()
         {
@@ -582,16 +588,9 @@ namespace UnityEngine
             while (_fixedTime >= Time.fixedDeltaTime - 1e-7)
             {
                 _fixedTime -= Time.fixedDeltaTime;
-                foreach (var b in ActiveBehaviours().ToArray())
-                {
-                    if (b.enabled && !b._destroyed && b.gameObject.activeInHierarchy) Send(b, "FixedUpdate");
-                }
+                Broadcast("FixedUpdate");
             }
-
-            foreach (var b in ActiveBehaviours().ToArray())
-            {
-                if (b.enabled && !b._destroyed && b.gameObject.activeInHierarchy) Send(b, "Update");
-            }
+            Broadcast("Update");
 
             RunCoroutines(c => c.Frame < Time._frame && (c.Wait == null || c.Wait is WaitForSeconds && Time._time >= c.At));
             RunCoroutines(c => c.Wait is WaitForEndOfFrame);
