@@ -20,6 +20,17 @@ namespace RayTrace.Tests
         static UiMirrorData Inventory => Level.Instance.MirrorsManager.Effectors[0];
         static bool OnScreen(string name) => GameObject.Find(name);
 
+        /// <summary>A new player whose save has Box2 open, written as the game writes it.</summary>
+        static Player WithBox2Open()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "raytrace-test-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            var data = new PlayerState.Data();
+            data.BoxesUnlocked.AddRange(new[] { "Box1", "Box2" });
+            File.WriteAllText(Path.Combine(folder, PlayerState.LocalPath), JsonUtility.ToJson(data));
+            return new Player(folder);
+        }
+
         [Fact]
         public void Start_saves_the_first_box_open_and_shows_the_intro_title()
         {
@@ -124,7 +135,7 @@ namespace RayTrace.Tests
         [Fact]
         public void A_director_turns_rays_its_way_and_mixes_them()
         {
-            var p = new Player().InFirstLevel().Choose(4);
+            var p = WithBox2Open().InFirstLevel().Choose(4);
             p.Do("frames 40");
             Assert.Contains(Rays, r => r.Color == RayColor.Red && r.Start == Vector3.zero && r.Ray.direction == Vector3.forward);
             p.Do("place 1 0 -3", "frames 80");
@@ -135,7 +146,7 @@ namespace RayTrace.Tests
         [Fact]
         public void A_ray_of_another_colour_does_not_light_a_receiver()
         {
-            var p = new Player().InFirstLevel().Choose(4);
+            var p = WithBox2Open().InFirstLevel().Choose(4);
             p.Do("frames 60");
             Assert.Contains(Rays, r => r.Color == RayColor.Red && r.Start == Vector3.zero && r.End.z > 3.5f && r.End.z < 4);
             Assert.False(Lit("Receiver Yellow"));
@@ -146,7 +157,7 @@ namespace RayTrace.Tests
         [Fact]
         public void Crossing_rays_merge_into_the_mixed_colour()
         {
-            var p = new Player().InFirstLevel().Choose(5);
+            var p = WithBox2Open().InFirstLevel().Choose(5);
             p.Do("frames 40");
             var merged = Rays.Single(r => r.Color == RayColor.Magenta);
             Assert.True(merged.Start == Vector3.zero && merged.Ray.direction == new Vector3(1, 0, 1).normalized);
@@ -156,7 +167,7 @@ namespace RayTrace.Tests
         [Fact]
         public void A_deintersector_lets_crossing_rays_pass_each_other()
         {
-            var p = new Player().InFirstLevel().Choose(5);
+            var p = WithBox2Open().InFirstLevel().Choose(5);
             p.Do("frames 40", "place 1 0 0", "frames 60");
             Assert.DoesNotContain(Rays, r => r.Color == RayColor.Magenta);
             Assert.True(Lit("Receiver Red") && Lit("Receiver Blue"));
@@ -194,8 +205,9 @@ namespace RayTrace.Tests
         [Fact]
         public void The_next_box_stays_locked_until_enough_levels_are_done()
         {
-            var p = new Player().InFirstLevel().Choose(3);
-            p.Do(SolvePainter);
+            var p = new Player().InFirstLevel().Do("click Levels");
+            Assert.Contains("Slot4 is not interactable", Assert.Throws<InvalidOperationException>(() => p.Do("click Slot4")).Message);
+            p.Do("click Slot3", "frames 5").Do(SolvePainter);
             p.Do("click Next", "frames 40");
             Assert.True(OnScreen("NextBoxLocked"));
             Assert.DoesNotContain("Box2", Core.PlayerState.Get(s => s.BoxesUnlocked));
@@ -206,6 +218,8 @@ namespace RayTrace.Tests
             p.Do(SolvePainter);
             Assert.True(OnScreen("BoxUnlocked") && OnScreen("Box2") && !OnScreen("Box1"));
             Assert.Contains("Box2", Core.PlayerState.Get(s => s.BoxesUnlocked));
+            p.Do("click Ok").Choose(4);
+            Assert.Equal("Box2/Level01", LevelId);
         }
 
         [Fact]
