@@ -88,7 +88,7 @@ namespace RayTrace.Example
             },
             new Spec
             {
-                BuildIndex = 7, Name = "Crossing", Floor = Area(-1, 1, -1, 1), Inventory = new[] { (EffectorTypeEnum.Deintersector, 1) },
+                BuildIndex = 7, Name = "Crossing", Floor = Area(-1, 1, -1, 1), Inventory = new[] { (EffectorTypeEnum.Deintersector, 1), (EffectorTypeEnum.Mirror, 1) },
                 Hints = new[] { "Crossing rays merge", "Place the deintersector at 0 0" },
                 Build = p =>
                 {

@@ -98,6 +98,9 @@ namespace RayTrace.Tests
             p.Do("place 1 1 0", "place 1 2 0", "frames 1");
             Assert.Equal(new[] { 0f, 1f }, Mirrors.Select(m => m.transform.position.x).OrderBy(x => x));
             Assert.Equal(0, Inventory.Count);
+
+            p = WithBox2Open().InFirstLevel().Choose(5).Do("place 1 0 0");
+            Assert.Contains("inventory: 1. Deintersector x0, 2. Mirror x1 (selected)", p.Show());
         }
 
         [Fact]
@@ -220,6 +223,19 @@ namespace RayTrace.Tests
             Assert.Contains("Box2", Core.PlayerState.Get(s => s.BoxesUnlocked));
             p.Do("click Ok").Choose(4);
             Assert.Equal("Box2/Level01", LevelId);
+        }
+
+        [Fact]
+        public void The_rating_prompt_shows_on_the_pass_after_enough_levels_are_done_and_closes()
+        {
+            var p = new Player().InFirstLevel();
+            p.Do(SolveMirror).Do("click Next", "frames 40").Do(SolveObstacle).Do("click Next", "frames 40").Do(SolvePainter);
+            p.Do("click Ok", "click Next", "frames 40", "place 1 0 -3", "frames 80");
+            Assert.False(OnScreen("RateUs(Clone)"));
+            p.Do("click Next", "frames 40", "place 1 0 0", "frames 60");
+            Assert.True(OnScreen("RateUs(Clone)"));
+            p.Do("click Close");
+            Assert.False(OnScreen("RateUs(Clone)"));
         }
 
         [Fact]

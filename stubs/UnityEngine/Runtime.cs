@@ -214,6 +214,7 @@ namespace UnityEngine
             if (value is Events.UnityEventBase)
             {
                 copy = Activator.CreateInstance(value.GetType());
+                (value as Events.UnityEvent)?.CopyPersistentTo((Events.UnityEvent)copy, o => map.TryGetValue(o, out var mapped) ? mapped : o);
                 return true;
             }
             if (type.IsValueType) return true;

@@ -130,6 +130,16 @@ namespace UnityEngine.Events
         private readonly List<UnityAction> _calls = new List<UnityAction>();
 
         public void AddPersistentListener(UnityAction call) => _persistent.Add(call);
+
+        /// <summary>Instantiate copies the wired listeners, pointed at the copies of their targets.</summary>
+        internal void CopyPersistentTo(UnityEvent copy, Func<Object, Object> target)
+        {
+            foreach (var call in _persistent)
+            {
+                copy._persistent.Add(call.Target is Object o ? (UnityAction)Delegate.CreateDelegate(typeof(UnityAction), target(o), call.Method) : call);
+            }
+        }
+
         public void AddListener(UnityAction call) => _calls.Add(call);
         public void RemoveListener(UnityAction call) => _calls.Remove(call);
         public void RemoveAllListeners() => _calls.Clear();
@@ -243,7 +253,8 @@ namespace UnityEngine.UI
         {
         }
 
-        public ButtonClickedEvent onClick { get; } = new ButtonClickedEvent();
+        [SerializeField] private ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
+        public ButtonClickedEvent onClick => m_OnClick;
     }
 
     public class Toggle : Selectable
