@@ -35,13 +35,16 @@ public class ColorWallFx : MonoBehaviour
         var nfx = transform.InstantiateAsChild(res);
         nfx.transform.forward = -rs.transform.forward;
 
-        // Each listener removes itself after firing once, so handlers never pile up across
+        // Each listener removes itself once its effect is gone, so handlers never pile up across
         // refreshes.
         UnityAction onRefreshOnce = null;
         onRefreshOnce = () => 
         {
             OnRefresh(rs);
-            rs.OnRefresh.RemoveListener(onRefreshOnce);
+            if (!Dict.ContainsKey(rs))
+            {
+                rs.OnRefresh.RemoveListener(onRefreshOnce);
+            }
         };
         rs.OnRefresh.AddListener(onRefreshOnce);
         

@@ -81,9 +81,11 @@ public class Director : RayEffector
 
         rs.EndHit.Effector = null;
         Rays.Remove(rs);
-        // Once the last ray leaves, the existing child is left alone and no output is rebuilt.
+        // Once the last ray leaves, no output is rebuilt; the child goes with the end point that
+        // held it.
         if (!Rays.Any())
         {
+            OnLastRayOut.Invoke();
             return;
         }
 

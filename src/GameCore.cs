@@ -48,10 +48,13 @@ public class GameCore : MonoBehaviour
     {
         // Must run first so Instance is set before other components and the helpers below read it.
         InitSingleton();
+        // A second GameCore is destroyed by InitSingleton and starts nothing.
+        if (Instance != this)
+        {
+            return;
+        }
         LevelLoader = GetComponent<LevelLoader>();
 
-        // Both listeners are added in Awake, so a second GameCore that is destroyed by
-        // InitSingleton still registers them on its own event.
         OnLevelPassed.AddListener(_saveToCloud.Inc);
         OnLevelPassed.AddListener(TrackLevelPassed);
         // In per-level mode the intro is skipped and the level is loaded elsewhere.

@@ -21,7 +21,7 @@ public abstract class GridElement : MonoBehaviour
         // Animators are cached once, lazily, because OutAnimation can be called before Awake.
         if (_animators == null)
         {
-            _animators = gameObject.GetComponentsInChildren<Animator>().Where(a => a.HasState(0, _outStateHash) && a.HasState(0, _outStateHash)).ToArray();
+            _animators = gameObject.GetComponentsInChildren<Animator>().Where(a => a.HasState(0, _outStateHash) && a.HasState(0, _inStateHash)).ToArray();
         }
     }
 

@@ -221,8 +221,8 @@ public class Level : MonoBehaviour
     private void Start()
     {
         Debug.Log("Level_Start=============");
-        // Calls methods on the current Android activity; these exist only in the Android build and
-        // throw elsewhere.
+        // Calls methods on the current Android activity; these exist only in the Android build.
+#if UNITY_ANDROID
         var androidObject = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
         AndroidJavaObject activityObject = androidObject.GetStatic<AndroidJavaObject>("currentActivity");
         activityObject.Call("ShowBanner");
@@ -231,6 +231,7 @@ public class Level : MonoBehaviour
         AndroidJavaObject activityObject_Game = androidObject_Game.GetStatic<AndroidJavaObject>("currentActivity");
         // Requests an interstitial ad to be preloaded so EndLevel can show it.
         activityObject_Game.Call("GameADprestrain",1);
+#endif
         
         GameInput = gameObject.GetOrAddComponent<GameInput>().Init();
 
@@ -264,10 +265,12 @@ public class Level : MonoBehaviour
         
         // The interstitial is shown and the banner hidden before progress is saved and the end
         // menu opens.
+#if UNITY_ANDROID
         var androidObject = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
         AndroidJavaObject activityObject = androidObject.GetStatic<AndroidJavaObject>("currentActivity");
         activityObject.Call("showInters");
         activityObject.Call("HideBanner");
+#endif
         
         // In per-level mode finishing a level does not advance saved progress.
         if (!GameCore.PerLevelMode)

@@ -48,7 +48,7 @@ public class LevelHint : MonoBehaviour
         // Skip(1) drops this object's own transform; only descendants named "Hint..." count.
         Hints = GetComponentsInChildren<Transform>(true).Skip(1).Where(t => t.name.StartsWith("Hint")).Select(t => t.gameObject).ToArray();
 
-        _enumerator = Hints.AsEnumerable().GetEnumerator();
+        _enumerator = Hints.ToList().GetEnumerator();
     }
 
     public void CloseAnimated()
@@ -69,8 +69,8 @@ public class LevelHint : MonoBehaviour
             hint.SetActive(false);
         }
 
-        // Relies on the array enumerator supporting Reset. With no hints, MoveNext is false and
-        // Current access throws.
+        // Relies on the list enumerator supporting Reset. With no hints, MoveNext is false and
+        // Current is null, so SetActive throws.
         _enumerator.Reset();
         var res = _enumerator.MoveNext();
 
@@ -81,7 +81,7 @@ public class LevelHint : MonoBehaviour
     
     public bool EnableNext()
     {
-        // Before the first MoveNext, Current is null, so nothing is hidden.
+        // Before the first MoveNext and past the last hint, Current is null, so nothing is hidden.
         if (_enumerator.Current)
         {
             _enumerator.Current.SetActive(false);

@@ -114,6 +114,11 @@ public class LevelLoader : MonoBehaviour
         }
 
         var next = staticLevelData.NextLevel;
+        // After the very last level there is none, and the player stays on the current one.
+        if (next == null)
+        {
+            return;
+        }
         Load(next);
     }
 
@@ -121,11 +126,14 @@ public class LevelLoader : MonoBehaviour
     {
         Debug.Log("LevelLoader_LoadLevel=========");
         var current = CurrentScene;
-        if (current)
+        var level = CurrentLevel;
+        LoadNext();
+        // The current scene goes only once LoadNext has started another level; a locked box, the
+        // last level or a load already running keep it.
+        if (current && CurrentLevel != level)
         {
             current.Unload();
         }
-        LoadNext();
     }
 
     public void Next()

@@ -216,6 +216,11 @@ public class RaySegment : MonoBehaviour
 
             EndHit.Effector = effector;
             EndHit.Active = effector.Process(EndHit);
+            // An effector that stops the ray keeps it; hits behind it are not reached.
+            if (EndHit.Active)
+            {
+                break;
+            }
         }
     }
 }

@@ -59,6 +59,8 @@ public class Timer : RayEffector
             return true;
         }
 
+        // A countdown still running stops once a ray is held again.
+        StopAllCoroutines();
         OnHit.Invoke();
         Ray = rs.Segment;
         rs.Segment.End = transform.position;

@@ -50,7 +50,7 @@ public class WindowBase : MonoBehaviour
                 Current = this;
                 break;
             case ShowOptions.CloseOthers:
-                var any = _allOpened.FirstOrDefault();
+                var any = _allOpened.FirstOrDefault(w => w != this);
                 if (any)
                 {
                     any.Close();
@@ -63,15 +63,16 @@ public class WindowBase : MonoBehaviour
                     item.gameObject.SetActive(false);
                     _hiddenByMe.Add(item);
                 }
-                // The listener is added on every HideOthers show, so it builds up over repeated
-                // opens.
+                // Added once however often the window is shown this way.
+                OnClose.RemoveListener(show);
                 OnClose.AddListener(show);
                 break;
             default:
                 throw new ArgumentOutOfRangeException("showOpts", showOpts, null);
         }
 
-        _allOpened.Add(this);
+        if (!_allOpened.Contains(this))
+            _allOpened.Add(this);
 
         if (onShow != null)
             onShow();
@@ -88,6 +89,14 @@ public class WindowBase : MonoBehaviour
     public void Close()
     {
         _allOpened.Remove(this);
+        if (Current == this)
+        {
+            Current = _allOpened.LastOrDefault();
+        }
+        if (_parent)
+        {
+            _parent.OnClose.RemoveListener(Close);
+        }
         OnClose.Invoke();
         gameObject.SetActive(false);
     }

@@ -20,13 +20,13 @@ namespace RayTrace.Tests
         static UiMirrorData Inventory => Level.Instance.MirrorsManager.Effectors[0];
         static bool OnScreen(string name) => GameObject.Find(name);
 
-        /// <summary>A new player whose save has Box2 open, written as the game writes it.</summary>
-        static Player WithBox2Open()
+        /// <summary>A new player whose save has Box2 open, and any boxes given, written as the game writes it.</summary>
+        static Player WithBox2Open(params string[] alsoOpen)
         {
             var folder = Path.Combine(Path.GetTempPath(), "raytrace-test-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             var data = new PlayerState.Data();
-            data.BoxesUnlocked.AddRange(new[] { "Box1", "Box2" });
+            data.BoxesUnlocked.AddRange(new[] { "Box1", "Box2" }.Concat(alsoOpen));
             File.WriteAllText(Path.Combine(folder, PlayerState.LocalPath), JsonUtility.ToJson(data));
             return new Player(folder);
         }
@@ -40,6 +40,13 @@ namespace RayTrace.Tests
             Assert.Equal(new[] { "Box1" }, saved.BoxesUnlocked);
             Assert.Contains("scenes: Main, Intro", p.Show());
             Assert.Equal("开始", GameObject.Find("Title").GetComponent<Text>().text);
+
+            // A second core, in the main scene loaded again, starts no second intro.
+            var core = Core;
+            UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(0, UnityEngine.SceneManagement.LoadSceneMode.Additive);
+            p.Do("frames 3");
+            Assert.Same(core, Core);
+            Assert.Single(UnityEngine.Object.FindObjectsOfType<SceneCallback>());
         }
 
         [Fact]
@@ -53,6 +60,11 @@ namespace RayTrace.Tests
 
             new Player(p.SaveFolder).Do("click Play", "frames 3");
             Assert.Equal("Box1/Level02", LevelId);
+
+            // A saved level that no longer exists gives way to the first level.
+            GameCore.PlayerPrefsHelper.LastLevelId = "Box1/Level09";
+            new Player(p.SaveFolder).Do("click Play", "frames 3");
+            Assert.Equal("Box1/Level01", LevelId);
         }
 
         [Fact]
@@ -124,6 +136,19 @@ namespace RayTrace.Tests
             var walls = UnityEngine.Object.FindObjectsOfType<ColorWallFx>().OrderBy(w => w.transform.position.z).ToArray();
             Assert.Equal("WallPass(Clone)", walls[0].Dict.Values.Single().name);
             Assert.Equal("WallBlock(Clone)", walls[1].Dict.Values.Single().name);
+
+            // A placed mirror refreshes the green ray while it crosses its wall; cut short before
+            // the wall, it loses the effect.
+            p.Do("place 1 0 0");
+            Level.Instance.RayManager.Refresh(new Vector3(-4, 0, 0), false);
+            Assert.Empty(walls[0].Dict);
+
+            // A receiver just before the wall, reached in the same growth step, stops the green ray
+            // although the wall lets it pass.
+            p = new Player().InFirstLevel().Choose(2);
+            UnityEngine.Object.Instantiate(Named<Receiver>("Receiver Green").gameObject, new Vector3(-3.005f, 0, 0), Quaternion.identity);
+            p.Do("frames 40");
+            Assert.True(Rays.Single(r => r.Color == RayColor.Green).End.x < -3);
         }
 
         [Fact]
@@ -141,7 +166,15 @@ namespace RayTrace.Tests
             var p = WithBox2Open().InFirstLevel().Choose(4);
             p.Do("frames 40");
             Assert.Contains(Rays, r => r.Color == RayColor.Red && r.Start == Vector3.zero && r.Ray.direction == Vector3.forward);
-            p.Do("place 1 0 -3", "frames 80");
+
+            // An element put in the red ray's way takes the director's last ray, and its output.
+            var lastOut = false;
+            Named<Director>("Director").OnLastRayOut.AddListener(() => lastOut = true);
+            Level.Instance.RayManager.Refresh(new Vector3(-2, 0, 0), false);
+            p.Do("frames 1");
+            Assert.True(lastOut && !Named<Director>("Director").ChildRay);
+
+            p.Do("frames 40", "place 1 0 -3", "frames 80");
             Assert.Contains(Rays, r => r.Color == RayColor.Yellow && r.Start == Vector3.zero);
             Assert.True(Lit("Receiver Yellow"));
         }
@@ -187,6 +220,13 @@ namespace RayTrace.Tests
             p.Do("place 1 0 0", "frames 50");
             Assert.False(timer.Ray);
             Assert.Equal("9.0", timer.GetComponentInChildren<Text>().text);
+
+            // The ray back at the timer stops the countdown.
+            var ranOut = false;
+            timer.OnTimeRanOut.AddListener(() => ranOut = true);
+            p.Do("drag 0 0 0 5", "frames 600");
+            Assert.True(timer.Ray);
+            Assert.False(ranOut);
         }
 
         [Fact]
@@ -203,6 +243,11 @@ namespace RayTrace.Tests
             Assert.True(Rays.Single(r => r.Color == RayColor.Green).Length < 1);
             p.Choose(3);
             Assert.Equal("Box1/Level03", LevelId);
+
+            // Next after the very last level stays on it.
+            p = WithBox2Open().InFirstLevel().Choose(5).Do("place 1 0 0", "frames 60", "click Next", "frames 40");
+            Assert.Equal("Box2/Level02", LevelId);
+            Assert.Contains("scenes: Main, Crossing", p.Show());
         }
 
         [Fact]
@@ -213,7 +258,9 @@ namespace RayTrace.Tests
             p.Do("click Slot3", "frames 5").Do(SolvePainter);
             p.Do("click Next", "frames 40");
             Assert.True(OnScreen("NextBoxLocked"));
+            Assert.Contains("scenes: Main, Painter", p.Show());
             Assert.DoesNotContain("Box2", Core.PlayerState.Get(s => s.BoxesUnlocked));
+            Assert.Same(StaticLevelData.Instance.LevelGroups[1], StaticLevelData.LevelData("Box2/Level01").CurrentBox);
 
             p = new Player().InFirstLevel();
             p.Do(SolveMirror).Do("click Next", "frames 40").Do(SolveObstacle).Do("click Next", "frames 40");
@@ -223,6 +270,11 @@ namespace RayTrace.Tests
             Assert.Contains("Box2", Core.PlayerState.Get(s => s.BoxesUnlocked));
             p.Do("click Ok").Choose(4);
             Assert.Equal("Box2/Level01", LevelId);
+
+            // With every box open, a pass unlocks none again.
+            WithBox2Open("Box3").InFirstLevel().Do(SolveMirror);
+            Assert.Equal(new[] { "Box1", "Box2", "Box3" }, Core.PlayerState.Get(s => s.BoxesUnlocked));
+            Assert.False(OnScreen("BoxUnlocked"));
         }
 
         [Fact]
@@ -248,6 +300,10 @@ namespace RayTrace.Tests
             Assert.True(OnScreen("Hint2") && !OnScreen("Hint1"));
             Assert.True(GameCore.PlayerPrefsHelper.HintUsed);
             Assert.True(OnScreen("Watch video"));
+            // Past the last hint, a further step shows nothing and says so again.
+            var hint = Named<LevelHint>("LevelHint");
+            Assert.False(hint.EnableNext());
+            Assert.False(hint.EnableNext());
 
             p.Do("click Watch video");
             Assert.Contains(RaytraceLogger.Instance.LogOnly, m => m.Text.EndsWith("showVideo(1)"));

@@ -94,11 +94,14 @@ namespace RayTrace.Tests
             other.LevelsDone.Add("Box1/Level01");
             other.LevelsDone.Add("Box1/Level02");
             other.BoxesUnlocked.Add("Box2");
+            other.PendingAchievements.Add("Box2 open");
             state.MergeWith(other.ToBytes());
             Assert.Equal(new[] { "Box1/Level01", "Box1/Level02" }, state.Get(d => d.LevelsDone));
             Assert.Equal(new[] { "Box1", "Box2" }, state.Get(d => d.BoxesUnlocked));
             Assert.True(state.Get(d => d.TutorialPassed));
             Assert.Equal(300, state.Get(d => d.TotalTimePlayed.TotalSeconds), 0);
+            Assert.Equal(copy.HintTimeStamp, state.Get(d => d.HintTimeStamp));
+            Assert.Equal(new[] { "Box2 open" }, state.Get(d => d.PendingAchievements));
         }
 
         static WindowBase Window(string name) => new GameObject(name).AddComponent<WindowBase>();
@@ -128,6 +131,15 @@ namespace RayTrace.Tests
             closing.Show(WindowBase.ShowOptions.CloseOthers);
             Assert.False(open.Active);
             Assert.True(closing.Active);
+
+            // A closed window is no longer the one that the next stacks on.
+            var closed = Window("closed");
+            closed.Show();
+            closed.Close();
+            var next = Window("next");
+            next.Show();
+            closed.Close();
+            Assert.True(next.Active);
         }
 
         [Fact]

@@ -94,9 +94,8 @@ namespace RayTrace.GUI
         public bool CheckNewBox(StaticLevelData.SearchData data)
         {
             // A new pack opens only when zero or one more finished level is needed and the next
-            // pack is not already the newest unlocked entry.
+            // pack is not already unlocked.
             var newBox = data.NextBoxCounter <= 1 && !Get(d => 
-                d.BoxesUnlocked.LastOrDefault() == data.CurrentBox.FolderNameId && 
                 d.BoxesUnlocked.Contains(data.NextBox.FolderNameId));
             return newBox;
         }
@@ -230,8 +229,9 @@ namespace RayTrace.GUI
         }
 
         /// <summary>
-        /// Both inputs are combined as a union: done levels and packs are joined, flags are ORed,
-        /// and the longer play time wins. For example, 300 s against 120 s keeps 300 s.
+        /// Both inputs are combined as a union: done levels, packs and pending achievements are
+        /// joined, flags are ORed, the later hint and the longer play time win. For example, 300 s
+        /// against 120 s keeps 300 s.
         /// </summary>
         private static Data Merge(Data state0, Data state1)
         {
@@ -244,6 +244,10 @@ namespace RayTrace.GUI
             // Play times are not added together, so the same session is never counted twice.
             state.TotalTimePlayed = state0.TotalTimePlayed.TotalSeconds > state1.TotalTimePlayed.TotalSeconds ? state0.TotalTimePlayed : state1.TotalTimePlayed;
             state.BoughtNoAds = state0.BoughtNoAds || state1.BoughtNoAds;
+            state.PendingAchievements = state0.PendingAchievements.Union(state1.PendingAchievements).ToList();
+            var hint = state0.HintTimeStamp >= state1.HintTimeStamp ? state0 : state1;
+            state.HintLevelId = hint.HintLevelId;
+            state.HintTimeStamp = hint.HintTimeStamp;
             return state;
         }
 

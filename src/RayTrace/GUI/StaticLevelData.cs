@@ -21,11 +21,11 @@ namespace RayTrace.GUI
         }
 
         /// <summary>
-        /// Throws if no level has this id.
+        /// Null if no level has this id.
         /// </summary>
         public static LevelScene SceneById(string id)
         {
-            return Instance.LevelGroups.SelectMany(g=>g.Levels).First(l=>string.CompareOrdinal(l.PathId, id) == 0);
+            return Instance.LevelGroups.SelectMany(g=>g.Levels).FirstOrDefault(l=>string.CompareOrdinal(l.PathId, id) == 0);
         }
         
         public void ValidateLastLevel()
@@ -77,12 +77,12 @@ namespace RayTrace.GUI
                     }
                     prev = level;
 
-                    if (string.CompareOrdinal(level.PathId, curLevelId) == 0)
+                    if (string.CompareOrdinal(level.PathId, curLevelId) != 0)
                     {
                         continue;
                     }
-                    // CurrentBox is set only for levels other than the current one, so it ends up
-                    // as the pack of the last other level seen before the scan stops.
+                    // CurrentBox is the pack that holds the current level, and stays null when no
+                    // level has its id.
                     result.CurrentBox = box;
                 }
             }
