@@ -64,7 +64,7 @@ public class ColorWallFx : MonoBehaviour
     {
         // Keeps the effect while the segment still crosses a unit-wide line through this wall,
         // perpendicular to the ray; otherwise removes it.
-        if (VectorExtensions.LineLineIntersection2(out var res, 
+        if (VectorExtensions.LineLineIntersection(out var res, 
             rs.Start, rs.End, 
                 transform.position - rs.transform.forward.Perp2D() * 0.5f,
                 transform.position + rs.transform.forward.Perp2D() * 0.5f))

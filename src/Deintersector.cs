@@ -108,7 +108,7 @@ public class Deintersector : GridElement, IInputSlot, IUserPoolable
 /// Visual effect for one segment passing a deintersector; it destroys itself once that pairing no
 /// longer holds.
 /// </summary>
-public class DeintersectorFx2 : MonoBehaviour
+public class DeintersectorFx : MonoBehaviour
 {
     public RaySegment Seg;
     public Deintersector D;

@@ -176,7 +176,7 @@ public class RayManager : IDisposable
 
     private bool CheckIntersections(RaySegment s0, RaySegment s1, bool modify)
     {
-        if (VectorExtensions.LineLineIntersection2(out var intersection, s0.transform.position, s0.End, s1.transform.position, s1.End))
+        if (VectorExtensions.LineLineIntersection(out var intersection, s0.transform.position, s0.End, s1.transform.position, s1.End))
         {
             // Crossings inside a deintersector are ignored, so the rays pass through each other.
             if (Deintersectors.Any(d => d.Contains(intersection)))

@@ -51,7 +51,7 @@ public static class ResourceManager
     public class ObjectsRoot
     {
         public RayDestroyFx LaserDestroy => Prefab<RayDestroyFx>("Fx/LaserDestroy");
-        public DeintersectorFx2 DeintersectorFx => Prefab<DeintersectorFx2>("Fx/LaserDeintersect");
+        public DeintersectorFx DeintersectorFx => Prefab<DeintersectorFx>("Fx/LaserDeintersect");
         public Transform Laser => Prefab<Transform>("Objects/LaserNew");
 
         private readonly string[] _paths = new string[]

@@ -42,7 +42,7 @@ public static class VectorExtensions
     /// <summary>
     /// True only when the segments cross strictly inside both; a shared end point is no crossing.
     /// </summary>
-    public static bool LineLineIntersection2(out Vector3 intersection, Vector3 a0, Vector3 a1, Vector3 b0, Vector3 b1)
+    public static bool LineLineIntersection(out Vector3 intersection, Vector3 a0, Vector3 a1, Vector3 b0, Vector3 b1)
     {
         intersection = Vector3.zero;
         var da = (a1 - a0).ForcePlaneXZ();
