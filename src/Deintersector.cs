@@ -153,7 +153,7 @@ public class DeintersectorFx : MonoBehaviour
         return D &&
                Seg &&
                Level.Instance.Grid.Tiles[D.transform.position] == _tile &&
-               Level.Instance.RayManager.SphereCast(transform.position, .5f).Any(ef);
+               Level.Instance.RayManager.SphereCast(transform.position, .5f).Any(IsOwnSegment);
     }
 
     bool Intersects(RaySegment rs)
@@ -166,7 +166,7 @@ public class DeintersectorFx : MonoBehaviour
         return dot < -.7f;
     }
 
-    bool ef(RaySegment s)
+    bool IsOwnSegment(RaySegment s)
     {
         return s == Seg;
     }

@@ -29,11 +29,11 @@ public class EndPoint
     {
         // Any earlier effector or child ray is released before the segment is cut short at pos.
         Dispose();
-        var f = Segment.End;
+        var oldEnd = Segment.End;
         Segment.End = pos;
         Active = true;
         // The effect runs from the new end to the old one, covering the part that was cut off.
-        Level.Instance.RayManager.ScheduleFx(Segment.End, f, Segment.Ray.direction, Segment);
+        Level.Instance.RayManager.ScheduleFx(Segment.End, oldEnd, Segment.Ray.direction, Segment);
     }
 
     public void Dispose()

@@ -86,9 +86,9 @@ public class Grid
         var deintersected = g.GetComponentsInChildren<Deintersector>().Any(d => d._placedByUser);
         foreach (var tile in Tiles.Values.Where(t => t.State == Tile.StateEnum.Occupied))
         {
-            bool hadAnyGrade = tile.Values.Any();
+            bool wasOccupied = tile.Values.Any();
             int removed = tile.Values.RemoveAll(gg => gg == g);
-            if (hadAnyGrade != tile.Values.Any())
+            if (wasOccupied != tile.Values.Any())
             {
                 tile.FloorSlot.OnFreed.Invoke();
                 Level.Instance.RayManager.Refresh(tile.Pos, deintersected);

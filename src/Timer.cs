@@ -13,7 +13,7 @@ public class Timer : RayEffector
     public int DelaySeconds = 60;
     public string TimerTextMask = "F1";
     public TimerEvent SetTimerText = new TimerEvent();
-    float _startTimer;
+    float _startTime;
     public RaySegment Ray;
 
     [Serializable]
@@ -21,9 +21,9 @@ public class Timer : RayEffector
     {
     }
 
-    IEnumerator TimerTimer(float delay)
+    IEnumerator Countdown(float delay)
     {
-        _startTimer = Time.realtimeSinceStartup;
+        _startTime = Time.realtimeSinceStartup;
         OnTimerStart.Invoke();
         while (Check)
         {
@@ -39,7 +39,7 @@ public class Timer : RayEffector
         {
             // Remaining time is DelaySeconds minus the real time elapsed; for example, 60 - 12.5
             // gives "47.5" with F1.
-            var time = TimeSpan.FromSeconds(DelaySeconds - Time.realtimeSinceStartup + _startTimer);
+            var time = TimeSpan.FromSeconds(DelaySeconds - Time.realtimeSinceStartup + _startTime);
             SetTimerText.Invoke(time.TotalSeconds.ToString(TimerTextMask));
             return time.TotalSeconds > 0;
         }
@@ -77,6 +77,6 @@ public class Timer : RayEffector
         Ray = null;
         // Countdown starts when the held ray leaves, and a new loss restarts it from full.
         StopAllCoroutines();
-        StartCoroutine(TimerTimer(DelaySeconds));
+        StartCoroutine(Countdown(DelaySeconds));
     }
 }

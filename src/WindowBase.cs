@@ -64,8 +64,8 @@ public class WindowBase : MonoBehaviour
                     _hiddenByMe.Add(item);
                 }
                 // Added once however often the window is shown this way.
-                OnClose.RemoveListener(show);
-                OnClose.AddListener(show);
+                OnClose.RemoveListener(ShowHidden);
+                OnClose.AddListener(ShowHidden);
                 break;
             default:
                 throw new ArgumentOutOfRangeException("showOpts", showOpts, null);
@@ -78,7 +78,7 @@ public class WindowBase : MonoBehaviour
             onShow();
     }
 
-    private void show()
+    private void ShowHidden()
     {
         foreach (var item in _hiddenByMe)
         {
