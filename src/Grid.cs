@@ -87,7 +87,7 @@ public class Grid
         foreach (var tile in Tiles.Values.Where(t => t.State == Tile.StateEnum.Occupied))
         {
             bool wasOccupied = tile.Values.Any();
-            int removed = tile.Values.RemoveAll(gg => gg == g);
+            tile.Values.RemoveAll(gg => gg == g);
             if (wasOccupied != tile.Values.Any())
             {
                 tile.FloorSlot.OnFreed.Invoke();
@@ -116,11 +116,9 @@ public class Grid
 
     private static IEnumerable<Vector3> GenerateTilePositionsAtHeight(int height)
     {
-        // The outer z value is overwritten by the inner loop, so each x covers the full z range.
-        float z = -16;
         for (float x = -16; x < 16; x++)
         {
-            for (z = -16; z < 16; z++)
+            for (float z = -16; z < 16; z++)
             {
                 yield return new Vector3(x, height, z);
             }

@@ -48,12 +48,10 @@ public class HintPanel : MonoBehaviour
         {
             GameCore.PlayerPrefsHelper.LastHintLevel = GameCore.PlayerPrefsHelper.LastLevelId;
             GameCore.Instance.OnNewHintUsed.Invoke();
-            string eventName = AnalyticsHelper.HintUsed;
-            Dictionary<string, object> d = new Dictionary<string, object>
+            Analytics.CustomEvent(AnalyticsHelper.HintUsed, new Dictionary<string, object>
             {
                 {"Level", GameCore.Instance.LevelLoader.CurrentLevel.SerializedName}
-            };
-            Analytics.CustomEvent(eventName, d);
+            });
         }
     }
 

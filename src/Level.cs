@@ -195,7 +195,7 @@ public class Level : MonoBehaviour
                     // Only this rule keeps the rest of the label and swaps the word in place.
                     if (Texts[i].text.Contains("box"))
                     {
-                        Texts[i].text = Texts[i].text.Replace("box", "箱子");;
+                        Texts[i].text = Texts[i].text.Replace("box", "箱子");
                     }
                     if (Texts[i].text == "Coming soon!")
                     {

@@ -90,8 +90,7 @@ public class LevelLoader : MonoBehaviour
             return;
         }
         // No saved id means a fresh player; NextLevel of the null path gives the first level.
-        var sdata = StaticLevelData.LevelData(null);
-        Load(sdata.NextLevel);
+        Load(StaticLevelData.LevelData(null).NextLevel);
     }
 
     public void LoadNext()
@@ -99,8 +98,7 @@ public class LevelLoader : MonoBehaviour
         Debug.Log("LevelLoader_LoadNext=========");
         if (GameCore.Instance.CurrentLevel.IsTutorial)
         {
-            var l = StaticLevelData.Instance.LevelGroups.First().Levels.First();
-            Load(l);
+            Load(StaticLevelData.Instance.LevelGroups.First().Levels.First());
             return;
         }
 
@@ -108,8 +106,7 @@ public class LevelLoader : MonoBehaviour
         // A locked next box shows the popup and loads nothing.
         if (staticLevelData.NextLevelIsFromBoxThatIsLocked)
         {
-            var box = staticLevelData.CurrentBox;
-            NextBoxLockedPopup.Init(box);
+            NextBoxLockedPopup.Init(staticLevelData.CurrentBox);
             return;
         }
 

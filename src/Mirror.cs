@@ -38,9 +38,8 @@ public class Mirror : RayEffector, IInputSlot, IUserPoolable
     public override bool Process(EndPoint rs)
     {
         var inNormal = InNormal;
-        float dot;
         var direction = rs.Segment.Ray.direction;
-        dot = Vector3.Dot(inNormal, direction.normalized);
+        var dot = Vector3.Dot(inNormal, direction.normalized);
         // Rays nearly parallel or perpendicular to the normal are stopped without reflecting; if
         // dot² is within tolerance of 0 or 1, nothing is spawned.
         if (dot * dot > 1 - Level.Settings.DirectionDotTolerance ||

@@ -46,10 +46,7 @@ public class MirrorsManager : MonoBehaviour
 
     public void SpendEffector(Raytrace.GameInput.IInputSlot effector)
     {
-        var current = Effectors
-                .Where(m => m.Type == effector.EffectorType())
-                ;
-        foreach (var effectorData in current)
+        foreach (var effectorData in Effectors.Where(m => m.Type == effector.EffectorType()))
         {
             // Adjusts every entry of the matching type, not just the first.
             --effectorData.Count;
@@ -57,10 +54,7 @@ public class MirrorsManager : MonoBehaviour
     }
     public void RetreiveEffector(Raytrace.GameInput.IInputSlot effector)
     {
-        var current = Effectors
-                .Where(m => m.Type == effector.EffectorType())
-                ;
-        foreach (var effectorData in current)
+        foreach (var effectorData in Effectors.Where(m => m.Type == effector.EffectorType()))
         {
             ++effectorData.Count;
         }
@@ -68,11 +62,7 @@ public class MirrorsManager : MonoBehaviour
 
     public GridElement PlaceUserElementDrag(Vector3 pos)
     {
-        var toggles = _layoutRoot.ActiveToggles();
-        var enumerable = toggles
-            .ToArray();
-        var firstEnabled = enumerable
-            .FirstOrDefault();
+        var firstEnabled = _layoutRoot.ActiveToggles().FirstOrDefault();
         
         // Assumes one toggle is active; with none, firstEnabled is null and this throws.
         var view = firstEnabled.GetComponent<EffectorCountView>();
@@ -83,17 +73,12 @@ public class MirrorsManager : MonoBehaviour
         }
         
         // Unlike PlaceUserElement, the grid position is not set on the new element.
-        var mirror = Instantiate(ResourceManager.Objects.UserElement(view.Data.Type), pos, Quaternion.identity);
-        return mirror;
+        return Instantiate(ResourceManager.Objects.UserElement(view.Data.Type), pos, Quaternion.identity);
     }
 
     public GridElement PlaceUserElement(Vector3 pos)
     {
-        var toggles = _layoutRoot.ActiveToggles();
-        var enumerable = toggles
-            .ToArray();
-        var firstEnabled = enumerable
-            .FirstOrDefault();
+        var firstEnabled = _layoutRoot.ActiveToggles().FirstOrDefault();
         
         var view = firstEnabled.GetComponent<EffectorCountView>();
         if (view.Data.Count < 1)

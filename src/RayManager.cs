@@ -35,8 +35,7 @@ public class RayManager : IDisposable
         // Starts the cast at height -2 and sweeps 4 units upward, so it finds rays near that XZ
         // point whatever their height.
         int rayCount = Physics.SphereCastNonAlloc(center.OverrideAtIndex(1, -2), radius, Vector3.up, _hits, 4f, GameLayers.Rays);//ray to char distance
-        var hitsRaw = _hits.Take(rayCount).Select(r => r.transform.GetComponent<RaySegment>()).Where(s => s);
-        return hitsRaw;
+        return _hits.Take(rayCount).Select(r => r.transform.GetComponent<RaySegment>()).Where(s => s);
     }
 
     public void Refresh(Vector3 pos, bool deintersector)
@@ -93,12 +92,10 @@ public class RayManager : IDisposable
 
     public IEnumerable<EndPoint> IntersectionChilds(Vector3 pos)
     {
-        var ret = AllSegments
+        return AllSegments
             .Where(s => s.EndHit.Active && s.EndHit.ChildRay)
             .Where(segment => (segment.EndHit.ChildRay.transform.position - pos).ForcePlaneXZ().sqrMagnitude < 0.36f)
             .Select(segment => segment.EndHit);
-        
-        return ret;
     }
 
     private readonly Queue<RayDestroyFx.Data> _bangFx = new Queue<RayDestroyFx.Data>();

@@ -25,8 +25,7 @@ using UnityEngine.Serialization;
     /// </summary>
     public  RayViewSettings Settings(RayColor color)
     {
-        var result = MaterialColors.FirstOrDefault(m => m.Color == color);
-        return result;
+        return MaterialColors.FirstOrDefault(m => m.Color == color);
     }
 
     /// <summary>

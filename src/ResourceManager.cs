@@ -28,9 +28,8 @@ public static class ResourceManager
         // A failed load caches null under the path; the next line then throws on first load, while
         // later calls return that cached null.
         Scriptables[path] = obj;
-        var ret = obj as T;
-        ret.hideFlags = h;
-        return ret;
+        obj.hideFlags = h;
+        return obj;
     }
 
     public static T Prefab<T>(string path) where T : Object

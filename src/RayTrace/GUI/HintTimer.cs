@@ -82,8 +82,7 @@ namespace RayTrace.GUI
             var timeout = ResourceManager.Toolbox.HintTimeoutSeconds;
             while (TimerActive)
             {
-                var subtracted = Subtracted;
-                CountdownTimer.fillAmount = (float)(subtracted.TotalSeconds / timeout);
+                CountdownTimer.fillAmount = (float)(Subtracted.TotalSeconds / timeout);
                 yield return new WaitForEndOfFrame();
             }
         }

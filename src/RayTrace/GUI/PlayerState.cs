@@ -83,8 +83,7 @@ namespace RayTrace.GUI
             {
                 data.NextBox.OnOpen.Invoke();
                 GameCore.Instance.GuiManager.BoxUnlocked.Show(data, boxNumber);
-                var customEvent = AnalyticsHelper.BoxUnlocked;
-                Analytics.CustomEvent(customEvent, new Dictionary<string, System.Object>{{"number", boxNumber }});
+                Analytics.CustomEvent(AnalyticsHelper.BoxUnlocked, new Dictionary<string, System.Object>{{"number", boxNumber }});
             }
         }
 
@@ -95,9 +94,8 @@ namespace RayTrace.GUI
         {
             // A new pack opens only when zero or one more finished level is needed and the next
             // pack is not already unlocked.
-            var newBox = data.NextBoxCounter <= 1 && !Get(d => 
+            return data.NextBoxCounter <= 1 && !Get(d => 
                 d.BoxesUnlocked.Contains(data.NextBox.FolderNameId));
-            return newBox;
         }
 
         public T Get<T>(Func<Data, T> getFunc)
@@ -200,8 +198,7 @@ namespace RayTrace.GUI
             }
             catch (Exception e)
             {
-                var customEvent = AnalyticsHelper.Exception;
-                Analytics.CustomEvent(customEvent, new Dictionary<string, System.Object>
+                Analytics.CustomEvent(AnalyticsHelper.Exception, new Dictionary<string, System.Object>
                     {{"Deserialize PlayerState", e.Message}});
                 // A file that cannot be parsed is replaced by an empty default, so the saved
                 // progress is lost.
@@ -292,10 +289,9 @@ namespace RayTrace.GUI
                         return DateTime.MinValue;
                     }
 
-                    var tempLong = Convert.ToInt64(_hintTimeStamp);
                     // The field holds a DateTime.ToBinary value, so the kind and ticks come back
                     // unchanged.
-                    return DateTime.FromBinary(tempLong);
+                    return DateTime.FromBinary(_hintTimeStamp);
                 }
                 set
                 {

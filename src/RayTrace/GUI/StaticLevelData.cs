@@ -150,8 +150,7 @@ namespace RayTrace.GUI
 
             public int BoxNumber(LevelGroup box)
             {
-                var result = Instance.LevelGroups.IndexOf(box);
-                return result;
+                return Instance.LevelGroups.IndexOf(box);
             }
 
             public bool NextLevelIsFromBoxThatIsLocked
