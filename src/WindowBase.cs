@@ -47,7 +47,6 @@ public class WindowBase : MonoBehaviour
                 {
                     _parent.OnClose.AddListener(Close);
                 }
-                Current = this;
                 break;
             case ShowOptions.CloseOthers:
                 var any = _allOpened.FirstOrDefault(w => w != this);
